@@ -179,6 +179,16 @@ public class AdHelper3D : IDisposable
 {
 	private unsafe global::AdHelper3D* m_Impl;
 
+	public unsafe AdHelper3D()
+	{
+		m_Impl = Module1.lr();
+	}
+
+	~AdHelper3D()
+	{
+		Dispose(false);
+	}
+
 	/// <summary>
 	/// The three points A, B and C are handed to native code in that order.
 	/// </summary>
