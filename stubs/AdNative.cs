@@ -103,13 +103,14 @@ internal static unsafe class Module1
 	{
 		AdRecord a = Find(p, ad_id);
 		string path = FilePath(p, a);
-		if (File.Exists(path)) S(p).downloads.Add(() =>
+		if (!File.Exists(path)) return false;
+		S(p).downloads.Add(() =>
 		{
 			IntPtr text = Marshal.StringToHGlobalAnsi(path);
 			((delegate* unmanaged[Cdecl]<int, sbyte*, byte, void*, void>)callback)(ad_id, (sbyte*)text, Convert.ToByte(a.animated), user);
 			Marshal.FreeHGlobal(text);
 		});
-		return File.Exists(path);
+		return true;
 	}
 
 	public static void lu(CommercialAdAction* p)
