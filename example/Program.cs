@@ -22,7 +22,7 @@ helper.Add_Ad(ad, 0, 0, 0, 1, 0, 0, 0, 1, 0);
 helper.Start_Time();
 Thread.Sleep(1100);
 helper.Work(ads);
-Console.WriteLine("impressions after a second on a billboard " + ads.Get_Ad_Impression_Counter(ad));
+Console.WriteLine("billboard impressions " + ads.Get_Ad_Impression_Counter(ad));
 ads.Close_Ad(ad);
 Console.WriteLine("Add after Close_Ad " + ads.Add(ad));
 ads.CleanUp();

@@ -161,6 +161,7 @@ public partial class CommercialAdAction : IDisposable
 			{
 				Module1.lt(m_Impl);
 				Module1.delete((void*)m_Impl);
+				m_Impl = null;
 			}
 			return;
 		}
@@ -242,6 +243,7 @@ public class AdHelper3D : IDisposable
 			{
 				Module1.lj(m_Impl);
 				Module1.delete((void*)m_Impl);
+				m_Impl = null;
 			}
 			return;
 		}
