@@ -148,7 +148,7 @@ public partial class CommercialAdAction : IDisposable
 		if (m_Impl != null)
 		{
 			Module1.lt(m_Impl);
-			Module1.delete((void*)m_Impl);
+			Module1.delete(m_Impl);
 		}
 	}
 
@@ -160,7 +160,7 @@ public partial class CommercialAdAction : IDisposable
 			if (m_Impl != null)
 			{
 				Module1.lt(m_Impl);
-				Module1.delete((void*)m_Impl);
+				Module1.delete(m_Impl);
 				m_Impl = null;
 			}
 			return;
@@ -231,7 +231,7 @@ public class AdHelper3D : IDisposable
 		if (m_Impl != null)
 		{
 			Module1.lj(m_Impl);
-			Module1.delete((void*)m_Impl);
+			Module1.delete(m_Impl);
 		}
 	}
 
@@ -242,7 +242,7 @@ public class AdHelper3D : IDisposable
 			if (m_Impl != null)
 			{
 				Module1.lj(m_Impl);
-				Module1.delete((void*)m_Impl);
+				Module1.delete(m_Impl);
 				m_Impl = null;
 			}
 			return;
