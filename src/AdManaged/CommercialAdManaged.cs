@@ -83,8 +83,7 @@ public partial class CommercialAdAction : IDisposable
 	public bool Init(string game_hash)
 	{
 		// An empty folder string is passed, not null.
-		string ad_cache_folder = "";
-		return Init(game_hash, ad_cache_folder, 2500) != 0;
+		return Init(game_hash, "", 2500) != 0;
 	}
 
 	public unsafe void CleanUp()
