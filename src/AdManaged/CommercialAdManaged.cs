@@ -17,7 +17,7 @@ public class AdList
 
 	public bool animated;
 
-	public AdList(int _id, int _w, int _h, [System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool _a)
+	public AdList(int _id, int _w, int _h, [MarshalAs(UnmanagedType.U1)] bool _a)
 	{
 		AdId = _id;
 		width = _w;
@@ -42,7 +42,7 @@ public class Frame
 /// <summary>
 /// The flag is marshalled as a single byte to match the native boolean.
 /// </summary>
-public delegate void AdDownloaded(int id, string path, [System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool animated);
+public delegate void AdDownloaded(int id, string path, [MarshalAs(UnmanagedType.U1)] bool animated);
 
 public partial class CommercialAdAction : IDisposable
 {
@@ -56,7 +56,7 @@ public partial class CommercialAdAction : IDisposable
 
 		public GCHandle gch_dlg;
 
-		public unsafe void run(int id, sbyte* _path, [System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool anim, void* __unnamed003)
+		public unsafe void run(int id, sbyte* _path, [MarshalAs(UnmanagedType.U1)] bool anim, void* __unnamed003)
 		{
 			// The native path is read up to its first zero byte as a native string.
 			string path = new string(_path);
@@ -64,22 +64,22 @@ public partial class CommercialAdAction : IDisposable
 		}
 	}
 
-	[System.Runtime.InteropServices.UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	private unsafe delegate void CallbackWrapper(int id, sbyte* path, [System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool animated, void* __unnamed003);
+	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+	private unsafe delegate void CallbackWrapper(int id, sbyte* path, [MarshalAs(UnmanagedType.U1)] bool animated, void* __unnamed003);
 
 	/// <summary>
 	/// Shared with AdHelper3D.Work, which passes it straight to native code.
 	/// </summary>
 	internal unsafe global::CommercialAdAction* m_Impl;
 
-	[return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
+	[return: MarshalAs(UnmanagedType.U1)]
 	public bool Init(string game_hash, string ad_cache_folder)
 	{
 		// Any nonzero result from the three-argument Init counts as success.
 		return Init(game_hash, ad_cache_folder, 2500) != 0;
 	}
 
-	[return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
+	[return: MarshalAs(UnmanagedType.U1)]
 	public bool Init(string game_hash)
 	{
 		// An empty folder string is passed, not null.
@@ -114,7 +114,7 @@ public partial class CommercialAdAction : IDisposable
 		return Get_Ad_Image(ad_id, -1);
 	}
 
-	[return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
+	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool Add(int ad_id)
 	{
 		return Module1.ly(m_Impl, ad_id);
@@ -130,7 +130,7 @@ public partial class CommercialAdAction : IDisposable
 		Module1.lw(m_Impl, ad_id);
 	}
 
-	[return: System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)]
+	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool Is_Ad_Expired(int ad_id)
 	{
 		return Module1.lv(m_Impl, ad_id);
@@ -151,7 +151,7 @@ public partial class CommercialAdAction : IDisposable
 		}
 	}
 
-	protected virtual unsafe void Dispose([System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		// The disposing and finalizer paths make the same native calls.
 		if (disposing)
@@ -234,7 +234,7 @@ public class AdHelper3D : IDisposable
 		}
 	}
 
-	protected virtual unsafe void Dispose([System.Runtime.InteropServices.MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		if (disposing)
 		{
