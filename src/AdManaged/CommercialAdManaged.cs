@@ -56,7 +56,7 @@ public partial class CommercialAdAction : IDisposable
 
 		public GCHandle gch_dlg;
 
-		public unsafe void run(int id, sbyte* _path, [MarshalAs(UnmanagedType.U1)] bool anim, void* __unnamed003)
+		public unsafe void run(int id, sbyte* _path, [MarshalAs(UnmanagedType.U1)] bool anim, void* user)
 		{
 			// The native path is read up to its first zero byte as a native string.
 			string path = new string(_path);
@@ -65,7 +65,7 @@ public partial class CommercialAdAction : IDisposable
 	}
 
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-	private unsafe delegate void CallbackWrapper(int id, sbyte* path, [MarshalAs(UnmanagedType.U1)] bool animated, void* __unnamed003);
+	private unsafe delegate void CallbackWrapper(int id, sbyte* path, [MarshalAs(UnmanagedType.U1)] bool animated, void* user);
 
 	/// <summary>
 	/// Shared with AdHelper3D.Work, which passes it straight to native code.
