@@ -52,7 +52,7 @@ public partial class CommercialAdAction : IDisposable
 	/// </summary>
 	private class download_callback
 	{
-		public unsafe AdDownloaded callback;
+		public AdDownloaded callback;
 
 		public GCHandle gch_dlg;
 
@@ -103,12 +103,12 @@ public partial class CommercialAdAction : IDisposable
 		return Module1.mh(m_Impl, zone_id, ratio);
 	}
 
-	public unsafe AdList[] Get_Ad_Format_List_For_Zone(string zone_name)
+	public AdList[] Get_Ad_Format_List_For_Zone(string zone_name)
 	{
 		return Get_Ad_Format_List_For_Zone(Get_Zone_Id(zone_name));
 	}
 
-	public unsafe Frame Get_Ad_Image(int ad_id)
+	public Frame Get_Ad_Image(int ad_id)
 	{
 		// Passes -1 as the second argument.
 		return Get_Ad_Image(ad_id, -1);
